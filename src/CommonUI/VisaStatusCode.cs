@@ -1,0 +1,107 @@
+namespace Agilent.TMFramework.InstrumentIO.CommonUI
+{
+    /// <summary>
+    /// VISA completion and error codes (ViStatus), as visa.h defines them.
+    /// </summary>
+    internal static class VisaStatusCode
+    {
+        internal const int VI_SUCCESS = 0;
+        internal const int VI_SUCCESS_EVENT_EN = 0x3FFF0002;
+        internal const int VI_SUCCESS_EVENT_DIS = 0x3FFF0003;
+        internal const int VI_SUCCESS_QUEUE_EMPTY = 0x3FFF0004;
+        internal const int VI_SUCCESS_TERM_CHAR = 0x3FFF0005;
+        internal const int VI_SUCCESS_MAX_CNT = 0x3FFF0006;
+        internal const int VI_SUCCESS_DEV_NPRESENT = 0x3FFF007D;
+        internal const int VI_SUCCESS_TRIG_MAPPED = 0x3FFF007E;
+        internal const int VI_SUCCESS_QUEUE_NEMPTY = 0x3FFF0080;
+        internal const int VI_SUCCESS_NCHAIN = 0x3FFF0098;
+        internal const int VI_SUCCESS_NESTED_SHARED = 0x3FFF0099;
+        internal const int VI_SUCCESS_NESTED_EXCLUSIVE = 0x3FFF009A;
+        internal const int VI_SUCCESS_SYNC = 0x3FFF009B;
+        internal const int VI_WARN_QUEUE_OVERFLOW = 0x3FFF000C;
+        internal const int VI_WARN_CONFIG_NLOADED = 0x3FFF0077;
+        internal const int VI_WARN_NULL_OBJECT = 0x3FFF0082;
+        internal const int VI_WARN_NSUP_ATTR_STATE = 0x3FFF0084;
+        internal const int VI_WARN_UNKNOWN_STATUS = 0x3FFF0085;
+        internal const int VI_WARN_NSUP_BUF = 0x3FFF0088;
+        internal const int VI_WARN_EXT_FUNC_NIMPL = 0x3FFF00A9;
+        internal const int VI_ERROR_SYSTEM_ERROR = unchecked((int)0xBFFF0000);
+        internal const int VI_ERROR_INV_OBJECT = unchecked((int)0xBFFF000E);
+        internal const int VI_ERROR_RSRC_LOCKED = unchecked((int)0xBFFF000F);
+        internal const int VI_ERROR_INV_EXPR = unchecked((int)0xBFFF0010);
+        internal const int VI_ERROR_RSRC_NFOUND = unchecked((int)0xBFFF0011);
+        internal const int VI_ERROR_INV_RSRC_NAME = unchecked((int)0xBFFF0012);
+        internal const int VI_ERROR_INV_ACC_MODE = unchecked((int)0xBFFF0013);
+        internal const int VI_ERROR_TMO = unchecked((int)0xBFFF0015);
+        internal const int VI_ERROR_CLOSING_FAILED = unchecked((int)0xBFFF0016);
+        internal const int VI_ERROR_INV_DEGREE = unchecked((int)0xBFFF001B);
+        internal const int VI_ERROR_INV_JOB_ID = unchecked((int)0xBFFF001C);
+        internal const int VI_ERROR_NSUP_ATTR = unchecked((int)0xBFFF001D);
+        internal const int VI_ERROR_NSUP_ATTR_STATE = unchecked((int)0xBFFF001E);
+        internal const int VI_ERROR_ATTR_READONLY = unchecked((int)0xBFFF001F);
+        internal const int VI_ERROR_INV_LOCK_TYPE = unchecked((int)0xBFFF0020);
+        internal const int VI_ERROR_INV_ACCESS_KEY = unchecked((int)0xBFFF0021);
+        internal const int VI_ERROR_INV_EVENT = unchecked((int)0xBFFF0026);
+        internal const int VI_ERROR_INV_MECH = unchecked((int)0xBFFF0027);
+        internal const int VI_ERROR_HNDLR_NINSTALLED = unchecked((int)0xBFFF0028);
+        internal const int VI_ERROR_INV_HNDLR_REF = unchecked((int)0xBFFF0029);
+        internal const int VI_ERROR_INV_CONTEXT = unchecked((int)0xBFFF002A);
+        internal const int VI_ERROR_QUEUE_OVERFLOW = unchecked((int)0xBFFF002D);
+        internal const int VI_ERROR_NENABLED = unchecked((int)0xBFFF002F);
+        internal const int VI_ERROR_ABORT = unchecked((int)0xBFFF0030);
+        internal const int VI_ERROR_RAW_WR_PROT_VIOL = unchecked((int)0xBFFF0034);
+        internal const int VI_ERROR_RAW_RD_PROT_VIOL = unchecked((int)0xBFFF0035);
+        internal const int VI_ERROR_OUTP_PROT_VIOL = unchecked((int)0xBFFF0036);
+        internal const int VI_ERROR_INP_PROT_VIOL = unchecked((int)0xBFFF0037);
+        internal const int VI_ERROR_BERR = unchecked((int)0xBFFF0038);
+        internal const int VI_ERROR_IN_PROGRESS = unchecked((int)0xBFFF0039);
+        internal const int VI_ERROR_INV_SETUP = unchecked((int)0xBFFF003A);
+        internal const int VI_ERROR_QUEUE_ERROR = unchecked((int)0xBFFF003B);
+        internal const int VI_ERROR_ALLOC = unchecked((int)0xBFFF003C);
+        internal const int VI_ERROR_INV_MASK = unchecked((int)0xBFFF003D);
+        internal const int VI_ERROR_IO = unchecked((int)0xBFFF003E);
+        internal const int VI_ERROR_INV_FMT = unchecked((int)0xBFFF003F);
+        internal const int VI_ERROR_NSUP_FMT = unchecked((int)0xBFFF0041);
+        internal const int VI_ERROR_LINE_IN_USE = unchecked((int)0xBFFF0042);
+        internal const int VI_ERROR_NSUP_MODE = unchecked((int)0xBFFF0046);
+        internal const int VI_ERROR_SRQ_NOCCURRED = unchecked((int)0xBFFF004A);
+        internal const int VI_ERROR_INV_SPACE = unchecked((int)0xBFFF004E);
+        internal const int VI_ERROR_INV_OFFSET = unchecked((int)0xBFFF0051);
+        internal const int VI_ERROR_INV_WIDTH = unchecked((int)0xBFFF0052);
+        internal const int VI_ERROR_NSUP_OFFSET = unchecked((int)0xBFFF0054);
+        internal const int VI_ERROR_NSUP_VAR_WIDTH = unchecked((int)0xBFFF0055);
+        internal const int VI_ERROR_WINDOW_NMAPPED = unchecked((int)0xBFFF0057);
+        internal const int VI_ERROR_RESP_PENDING = unchecked((int)0xBFFF0059);
+        internal const int VI_ERROR_NLISTENERS = unchecked((int)0xBFFF005F);
+        internal const int VI_ERROR_NCIC = unchecked((int)0xBFFF0060);
+        internal const int VI_ERROR_NSYS_CNTLR = unchecked((int)0xBFFF0061);
+        internal const int VI_ERROR_NSUP_OPER = unchecked((int)0xBFFF0067);
+        internal const int VI_ERROR_INTR_PENDING = unchecked((int)0xBFFF0068);
+        internal const int VI_ERROR_ASRL_PARITY = unchecked((int)0xBFFF006A);
+        internal const int VI_ERROR_ASRL_FRAMING = unchecked((int)0xBFFF006B);
+        internal const int VI_ERROR_ASRL_OVERRUN = unchecked((int)0xBFFF006C);
+        internal const int VI_ERROR_TRIG_NMAPPED = unchecked((int)0xBFFF006E);
+        internal const int VI_ERROR_NSUP_ALIGN_OFFSET = unchecked((int)0xBFFF0070);
+        internal const int VI_ERROR_USER_BUF = unchecked((int)0xBFFF0071);
+        internal const int VI_ERROR_RSRC_BUSY = unchecked((int)0xBFFF0072);
+        internal const int VI_ERROR_NSUP_WIDTH = unchecked((int)0xBFFF0076);
+        internal const int VI_ERROR_INV_PARAMETER = unchecked((int)0xBFFF0078);
+        internal const int VI_ERROR_INV_PROT = unchecked((int)0xBFFF0079);
+        internal const int VI_ERROR_INV_SIZE = unchecked((int)0xBFFF007B);
+        internal const int VI_ERROR_WINDOW_MAPPED = unchecked((int)0xBFFF0080);
+        internal const int VI_ERROR_NIMPL_OPER = unchecked((int)0xBFFF0081);
+        internal const int VI_ERROR_INV_LENGTH = unchecked((int)0xBFFF0083);
+        internal const int VI_ERROR_INV_MODE = unchecked((int)0xBFFF0091);
+        internal const int VI_ERROR_SESN_NLOCKED = unchecked((int)0xBFFF009C);
+        internal const int VI_ERROR_MEM_NSHARED = unchecked((int)0xBFFF009D);
+        internal const int VI_ERROR_LIBRARY_NFOUND = unchecked((int)0xBFFF009E);
+        internal const int VI_ERROR_NSUP_INTR = unchecked((int)0xBFFF009F);
+        internal const int VI_ERROR_INV_LINE = unchecked((int)0xBFFF00A0);
+        internal const int VI_ERROR_FILE_ACCESS = unchecked((int)0xBFFF00A1);
+        internal const int VI_ERROR_FILE_IO = unchecked((int)0xBFFF00A2);
+        internal const int VI_ERROR_NSUP_LINE = unchecked((int)0xBFFF00A3);
+        internal const int VI_ERROR_NSUP_MECH = unchecked((int)0xBFFF00A4);
+        internal const int VI_ERROR_INTF_NUM_NCONFIG = unchecked((int)0xBFFF00A5);
+        internal const int VI_ERROR_CONN_LOST = unchecked((int)0xBFFF00A6);
+    }
+}
