@@ -13,8 +13,14 @@ namespace Agilent.TMFramework.InstrumentIO.Tracing.Tests
             PrintDocument document = new PrintDocument { PrintController = preview };
             document.PrinterSettings.PrintRange = range;
 
-            new MessagePrinter(document, selectedIndices, messages).Print();
-            return preview.GetPreviewPageInfo().Length;
+            MessagePrinter printer = new MessagePrinter(document, selectedIndices, messages);
+            printer.Print();
+            int pages = preview.GetPreviewPageInfo().Length;
+
+            // printing again with the same printer prints the same pages
+            printer.Print();
+            Assert.Equal(pages, preview.GetPreviewPageInfo().Length);
+            return pages;
         }
 
         [Fact]

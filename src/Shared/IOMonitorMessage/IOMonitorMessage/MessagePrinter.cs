@@ -58,6 +58,7 @@ namespace Agilent.TMFramework.InstrumentIO.Tracing
             try
             {
                 m_page = 0;
+                m_currentPrintItem = 0;
                 printDoc.Print();
             }
             catch
