@@ -60,7 +60,7 @@ namespace Agilent.TMFramework.InstrumentIO.Tracing
             get;
         }
 
-        int CompareEventTime(IMessage ied);
+        int CompareEventTime(IMessage message);
         bool Merge(IMessage exitMessage);
 
         ListViewItem GetListViewItem();

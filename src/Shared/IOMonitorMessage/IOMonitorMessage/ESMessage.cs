@@ -65,12 +65,12 @@ namespace Agilent.TMFramework.InstrumentIO.Tracing
 
         public ESMessage(string esEvent)
         {
-            XmlDocument m_xmlDoc = new XmlDocument();
-            m_xmlDoc.LoadXml(esEvent);
+            XmlDocument xmlDoc = new XmlDocument();
+            xmlDoc.LoadXml(esEvent);
             XmlNode xmlEventType;
             XmlNodeList xmlParamList;
 
-            XmlElement eventElement = m_xmlDoc.DocumentElement;
+            XmlElement eventElement = xmlDoc.DocumentElement;
             XmlNodeList xmlEventData = eventElement.ChildNodes;
 
             xmlEventType = eventElement.FirstChild.FirstChild;
