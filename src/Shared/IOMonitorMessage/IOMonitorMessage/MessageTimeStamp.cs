@@ -35,9 +35,9 @@ namespace Agilent.TMFramework.InstrumentIO.Tracing
             QueryPerformanceFrequency(ref frequency);
             QueryPerformanceCounter(ref startTime);
 
-            double timeInSecond = (double)startTime / (double)frequency;
+            double timeInSecond = (double)startTime / frequency;
 
-            Int64 timeCount = (Int64)(timeInSecond * 10000000);
+            Int64 timeCount = (Int64)(timeInSecond * TimeSpan.TicksPerSecond);
             TimeSpan ts = new TimeSpan(timeCount);
 
             m_dtReference = DateTime.Now.Subtract(ts);
@@ -51,7 +51,7 @@ namespace Agilent.TMFramework.InstrumentIO.Tracing
         /// </param>
         internal MessageTimeStamp(String s)
         {
-            char[] charSeparators = new char[] { '-', ' ', '\t', ':', '.' }; ;
+            char[] charSeparators = new char[] { '-', ' ', '\t', ':', '.' };
 
             if (m_dtReference == DateTime.MinValue)
             {
