@@ -315,8 +315,7 @@ namespace Agilent.TMFramework.InstrumentIO.Tracing
         {
             if (m_parameters.ContainsKey(parameterName))
             {
-                bool t = (m_parameters[parameterName].IsArrayIn || m_parameters[parameterName].IsArrayOut);
-                return t;
+                return (m_parameters[parameterName].IsArrayIn || m_parameters[parameterName].IsArrayOut);
             }
             else
             {
