@@ -129,13 +129,13 @@ namespace Agilent.TMFramework.InstrumentIO.Tracing
                         new StringFormat());
                     count++;
 
-                    string tempStr2 = "    Program: " + messageToPrint.SubItems[1].Text;
-                    string tempStr3 = "   Method: " + messageToPrint.SubItems[4].Text;
-                    if (tempStr2.Length <= 70 && tempStr3.Length <= 35)
+                    string programText = "    Program: " + messageToPrint.SubItems[1].Text;
+                    string methodText = "   Method: " + messageToPrint.SubItems[4].Text;
+                    if (programText.Length <= 70 && methodText.Length <= 35)
                     {
-                        tempStr = tempStr2;
+                        tempStr = programText;
                         tempStr = tempStr.PadRight(70);
-                        tempStr += tempStr3;
+                        tempStr += methodText;
                         lineHeight = y + count * m_printFont.GetHeight(ev.Graphics);
                         ev.Graphics.DrawString(tempStr, m_printFont,
                             Brushes.Black, x, lineHeight,
@@ -144,13 +144,13 @@ namespace Agilent.TMFramework.InstrumentIO.Tracing
                     }
                     else
                     {
-                        tempStr = tempStr2;
+                        tempStr = programText;
                         lineHeight = y + count * m_printFont.GetHeight(ev.Graphics);
                         ev.Graphics.DrawString(tempStr, m_printFont,
                             Brushes.Black, x, lineHeight,
                             new StringFormat());
                         count++;
-                        tempStr = tempStr3;
+                        tempStr = methodText;
                         lineHeight = y + count * m_printFont.GetHeight(ev.Graphics);
                         ev.Graphics.DrawString(tempStr, m_printFont,
                             Brushes.Black, x, lineHeight,
@@ -187,9 +187,9 @@ namespace Agilent.TMFramework.InstrumentIO.Tracing
                             tempStr += parm.SubItems[3].Text;
                             while (tempStr.Length > lineMax)
                             {
-                                string tempStr4 = tempStr.Substring(0, lineMax);
+                                string lineText = tempStr.Substring(0, lineMax);
                                 lineHeight = y + count * m_printFont.GetHeight(ev.Graphics);
-                                ev.Graphics.DrawString(tempStr4, m_printFont,
+                                ev.Graphics.DrawString(lineText, m_printFont,
                                     Brushes.Black, x, lineHeight,
                                     new StringFormat());
                                 count++;
